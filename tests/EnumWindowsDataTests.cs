@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using nsCyriVel;
 using Xunit;
 
-// Windows Forms under Mono: tests that make windows must not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace CyriVel.Tests
 {
 	public class EnumWindowsDataTests
