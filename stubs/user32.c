@@ -11,9 +11,9 @@
 #include <X11/Xlib.h>
 #include <X11/Xatom.h>
 #include <X11/Xutil.h>
+#include "utf16.h"
 
 typedef int BOOL;
-typedef unsigned short WCHAR;
 typedef BOOL (*WNDENUMPROC)(void *hwnd, int lParam);
 
 typedef struct { int left, top, right, bottom; } RECT;
@@ -55,29 +55,6 @@ static int end_call(void)
 	XSync(dpy, False);
 	XSetErrorHandler(prev_handler);
 	return !x_error;
-}
-
-/* Decodes UTF-8 (or Latin-1) text into UTF-16: writes at most max units to out, returns how many it takes. */
-static int to_utf16(const unsigned char *s, int utf8, WCHAR *out, int max)
-{
-	int n = 0;
-	while (*s) {
-		unsigned int c = *s++;
-		int more = 0;
-		if (utf8 && c >= 0xF0) { c &= 0x07; more = 3; }
-		else if (utf8 && c >= 0xE0) { c &= 0x0F; more = 2; }
-		else if (utf8 && c >= 0xC0) { c &= 0x1F; more = 1; }
-		for (; more && (*s & 0xC0) == 0x80; more--)
-			c = (c << 6) | (*s++ & 0x3F);
-		if (c >= 0x10000) {
-			if (n + 1 < max) { out[n] = 0xD800 | ((c - 0x10000) >> 10); out[n + 1] = 0xDC00 | (c & 0x3FF); }
-			n += 2;
-		} else {
-			if (n < max) out[n] = c;
-			n++;
-		}
-	}
-	return n;
 }
 
 /* The window's title as UTF-16, as to_utf16 writes it; 0 when it has none. */
