@@ -456,6 +456,7 @@ namespace nsCyriVel
 		{
 			// 親なしのウィンドウをハンドル化（名前なし）
 			CreateParams C = new CreateParams();
+			C.Caption = "";
 			// Default CreateParams have no parent and no caption, so this creates a hidden window
 			// used only to receive messages.
 			this.CreateHandle( C );
