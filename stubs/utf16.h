@@ -17,7 +17,9 @@ static int to_utf16(const unsigned char *s, int utf8, WCHAR *out, int max)
 		for (; more && (*s & 0xC0) == 0x80; more--)
 			c = (c << 6) | (*s++ & 0x3F);
 		if (c >= 0x10000) {
-			if (n + 1 < max) { out[n] = 0xD800 | ((c - 0x10000) >> 10); out[n + 1] = 0xDC00 | (c & 0x3FF); }
+			/* A pair that the buffer cuts keeps its first half, as on Windows. */
+			if (n < max) out[n] = 0xD800 | ((c - 0x10000) >> 10);
+			if (n + 1 < max) out[n + 1] = 0xDC00 | (c & 0x3FF);
 			n += 2;
 		} else {
 			if (n < max) out[n] = c;
