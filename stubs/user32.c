@@ -164,7 +164,8 @@ void *GetAncestor(void *hwnd, unsigned int gaFlags)
 
 BOOL GetWindowPlacement(void *hWnd, WINDOWPLACEMENT *lpwndpl)
 {
-	Atom type, *state = NULL, hidden, max_vert, max_horz;
+	static Atom net_wm_state, hidden, max_vert, max_horz;
+	Atom type, *state = NULL;
 	int format, x, y;
 	unsigned long count = 0, after, i;
 	XWindowAttributes a;
@@ -175,10 +176,13 @@ BOOL GetWindowPlacement(void *hWnd, WINDOWPLACEMENT *lpwndpl)
 		return 0;
 	ok = XGetWindowAttributes(dpy, (Window)hWnd, &a)
 		&& XTranslateCoordinates(dpy, (Window)hWnd, a.root, 0, 0, &x, &y, &child);
-	hidden = XInternAtom(dpy, "_NET_WM_STATE_HIDDEN", False);
-	max_vert = XInternAtom(dpy, "_NET_WM_STATE_MAXIMIZED_VERT", False);
-	max_horz = XInternAtom(dpy, "_NET_WM_STATE_MAXIMIZED_HORZ", False);
-	XGetWindowProperty(dpy, (Window)hWnd, XInternAtom(dpy, "_NET_WM_STATE", False), 0, 64, False,
+	if (!net_wm_state) {
+		net_wm_state = XInternAtom(dpy, "_NET_WM_STATE", False);
+		hidden = XInternAtom(dpy, "_NET_WM_STATE_HIDDEN", False);
+		max_vert = XInternAtom(dpy, "_NET_WM_STATE_MAXIMIZED_VERT", False);
+		max_horz = XInternAtom(dpy, "_NET_WM_STATE_MAXIMIZED_HORZ", False);
+	}
+	XGetWindowProperty(dpy, (Window)hWnd, net_wm_state, 0, 64, False,
 		XA_ATOM, &type, &format, &count, &after, (unsigned char **)&state);
 	ok = end_call() && ok;
 	if (ok) {
