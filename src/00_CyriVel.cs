@@ -904,11 +904,6 @@ namespace nsCyriVel
 			m_aDataList.TrimExcess();
 			m_ablValidData.Clear();
 			m_ablValidData.TrimExcess();
-
-            // The class filter is cleared as well, so the next enumeration lists every class
-            // unless ValidClassNameList is filled again.
-            m_aszValidClassNameList.Clear();
-            m_aszValidClassNameList.TrimExcess();
 		}
 
 		/// <summary>

@@ -66,7 +66,7 @@ namespace CyriVel.Tests
 		}
 
 		[Fact]
-		public void ClearDataAlsoEmptiesTheClassFilter()
+		public void ClearDataKeepsTheClassFilter()
 		{
 			EnumWindows tyEnum = new EnumWindows();
 			tyEnum.Add(new EnumWindowsOneData());
@@ -76,7 +76,7 @@ namespace CyriVel.Tests
 
 			Assert.Equal(0, tyEnum.DataCount);
 			Assert.Empty(tyEnum.ValidData);
-			Assert.Empty(tyEnum.ValidClassNameList);
+			Assert.Equal(new List<string> { "SomeClass" }, tyEnum.ValidClassNameList);
 		}
 	}
 }
