@@ -1203,9 +1203,15 @@ namespace nsCyriVel
 			try
 			{
  				// Sorts with EnumWindowsOneData.CompareTo, which throws when a Name is null; the
- 				// exception is swallowed and reported only as false. ValidData is not reordered,
- 				// so after sorting its flags no longer line up with Data by index.
- 				m_aDataList.Sort();
+ 				// exception is swallowed and reported only as false. ValidData is reordered with
+ 				// Data, so its flags keep lining up with Data by index.
+				EnumWindowsOneData[]	atyData  = m_aDataList.ToArray();
+				bool[]					ablValid = m_ablValidData.ToArray();
+				Array.Sort(atyData, ablValid);
+				m_aDataList.Clear();
+				m_aDataList.AddRange(atyData);
+				m_ablValidData.Clear();
+				m_ablValidData.AddRange(ablValid);
 			}
 			catch
 			{

@@ -32,8 +32,11 @@ namespace CyriVel.Tests
 			foreach ( string szName in new[] { "Gamma", "Alpha", "Beta" } )
 				tyEnum.Add(new EnumWindowsOneData(szName, "", System.IntPtr.Zero, System.IntPtr.Zero));
 
+			tyEnum.ValidData[0] = false;
+
 			Assert.True(tyEnum.Sort());
 			Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, tyEnum.Data.ConvertAll(x => x.Name));
+			Assert.Equal(new List<bool> { true, true, false }, tyEnum.ValidData);
 		}
 
 		[Fact]
