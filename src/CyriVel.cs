@@ -466,7 +466,7 @@ namespace nsCyriVel
 		{
 			// Guards against destroying a handle that is already zero, so calling Dispose twice is
 			// harmless.
-			if ( Handle != (IntPtr)0 )
+			if ( Handle != IntPtr.Zero )
 				this.DestroyHandle();
 		}
 	}
@@ -802,7 +802,7 @@ namespace nsCyriVel
 				// An out-of-range index returns a fresh default entry instead of throwing, and the
 				// setter ignores out-of-range writes silently.
 				if (( 0 <= iIndex) && (iIndex < m_aDataList.Count )) {
-					return (EnumWindowsOneData) m_aDataList[iIndex];
+					return m_aDataList[iIndex];
 				}
 				else {
 					return new EnumWindowsOneData();
