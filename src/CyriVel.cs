@@ -230,7 +230,7 @@ namespace nsCyriVel
         /// </summary>
         public const uint STYPE_SPECIAL = 0x80000000;
         /// <summary>
-        /// Informational Level 100
+        /// Informational Level 0
         /// </summary>
         [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
         public struct SHARE_INFO_0
@@ -242,7 +242,7 @@ namespace nsCyriVel
             public string shi0_netname;
         }
         /// <summary>
-        /// Informational Level 101
+        /// Informational Level 1
         /// </summary>
         [StructLayout(LayoutKind.Sequential, CharSet=CharSet.Unicode)]
         public struct SHARE_INFO_1
@@ -253,7 +253,7 @@ namespace nsCyriVel
             [MarshalAs(UnmanagedType.LPWStr)]
             public string shi1_netname;
             /// <summary>
-            /// ESHARE_TYPE reference or bitmask.
+            /// ESHARETYPE reference or bitmask.
             /// </summary>
             [MarshalAs(UnmanagedType.U4)]
             public ESHARETYPE shi1_type;
@@ -472,7 +472,7 @@ namespace nsCyriVel
 	}
 
 	/// <summary>
-	/// EnumerateWindowsAllCallback を使用して返された値1つ分のデータ
+	/// EnumWindowsProc を使用して返された値1つ分のデータ
 	/// </summary>
 	public class EnumWindowsOneData : IComparer<EnumWindowsOneData>, IComparable<EnumWindowsOneData>
 	{
@@ -1006,7 +1006,7 @@ namespace nsCyriVel
 
 			StringBuilder				sb;
 			
-			// EnumerateWindowsAllCallback用パラメータ
+			// EnumWindowsProc用パラメータ
 			IntPtr               		ipParentWindowHandle = System.IntPtr.Zero;  // 親ウィンドウのハンドル
 			string              		szWindowText = "";          // ウィンドウの文字列
 			string              		szClassText  = "";          // クラス名
